@@ -311,7 +311,8 @@ public class MLMenu : MonoBehaviour
 			
 			DisplayMultiJoinIp();
 		}
-		else if((subMenuMultiButton == 1 && subMenuMultiButtons[1].Equals(multiButtonsOptions[2])) ||
+		else if((subMenuMultiButton == 0 && subMenuMultiButtons[0].Equals(multiButtonsOptions[2])) ||
+			(subMenuMultiButton == 1 && subMenuMultiButtons[1].Equals(multiButtonsOptions[2])) ||
 			(subMenuMultiButton == 2 && subMenuMultiButtons[2].Equals(multiButtonsOptions[2])))
 		{
 			viewErrorMessage = null;

@@ -1,0 +1,8 @@
+namespace MultiPlayer
+{
+	public class MExcultion
+	{
+		public string hostIp;
+		public int port;
+	}
+}
