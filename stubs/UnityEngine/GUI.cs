@@ -114,7 +114,10 @@ namespace UnityEngine
 			Dictionary<string, string> prefs = new Dictionary<string, string>();
 			if(File.Exists(Path()))
 				foreach(string line in File.ReadAllLines(Path()))
-					prefs[line.Split('=', 2)[0]] = line.Split('=', 2)[1];
+				{
+					string[] pref = line.Split('=', 2);
+					prefs[pref[0]] = pref[1];
+				}
 			return prefs;
 		}
 		
