@@ -412,6 +412,8 @@ public class MLMenu : MonoBehaviour
 		// count.
 		if(errorWinMessage)
 			viewMessage = viewErrorWinMessage;
+		else if(viewErrorMessage != null)
+			viewMessage = viewFailed + viewErrorMessage;
 		else if(searchingGame)
 			viewMessage = viewSearch;
 		else if(searchList != null)
@@ -817,7 +819,7 @@ public class MLMenu : MonoBehaviour
 					{
 						if(hostIp == m.playerDataSrc.excultions[i].hostIp)
 						{
-							if(int.Parse(formViewPort) == m.playerDataSrc.excultions[i].port)
+							if(m.networkSrc.gamePort == m.playerDataSrc.excultions[i].port)
 							{
 								// canAdd becomes true when host IP and port match an exclusion
 								// entry, and the game is added only when no entry matched.
@@ -828,11 +830,10 @@ public class MLMenu : MonoBehaviour
 					
 					if(!canAdd)
 					{
-						// The port comes from the form at read time, so the value in formViewPort
-						// must still be numeric here.
+						// The port is the one the probe used, whatever the form holds now.
 						MGame game = new MGame(
 							m.networkSrc.gameName,
-							int.Parse(formViewPort),
+							m.networkSrc.gamePort,
 							m.networkSrc.gameTotalPlayer,
 							m.networkSrc.gameMaxPlayer,
 							m.networkSrc.isGameStarted, 
@@ -877,9 +878,10 @@ public class MLMenu : MonoBehaviour
 		
 		try
 		{
-			// A non-numeric port throws before any network object is created, so no probe runs and
-			// only viewErrorMessage is set.
+			// A non-numeric port throws before any network object is created, so no probe runs,
+			// the search ends and viewErrorMessage is shown.
 			int jsPort = int.Parse(formViewPort);
+			viewErrorMessage = null;
 			
 			m.networkObj = Instantiate(m.networkPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 			m.networkSrc = m.networkObj.GetComponent<MNetwork>();
@@ -892,6 +894,7 @@ public class MLMenu : MonoBehaviour
 		catch (FormatException e)
 		{
 			viewErrorMessage = errorPort;
+			searchingGame = false;
 		}
 	}
 	
@@ -993,7 +996,7 @@ public class MLMenu : MonoBehaviour
 			//use the persPlayers index to incrase player number
 			if(m.persPlayers)
 			{
-				if(createPlayersKey < m.persPlayersOptions.Length)
+				if(createPlayersKey < m.persPlayersOptions.Length - 1)
 				{
 					createPlayersKey++;
 					formCreatePlayers = m.persPlayersOptions[createPlayersKey];

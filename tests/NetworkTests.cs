@@ -86,5 +86,11 @@ public class NetworkTests
 		m.persPlayersOptions = new int[]{2, 3, 5, 8};
 		Assert.EndsWith("label 8", Steps("[>]", "[>]", "[>]", "[>]"));
 		Assert.EndsWith("label 5", Steps("[<]"));
+		
+		//the last option below the maximum stays the last
+		m = OpenTab("Create game");
+		m.persPlayers = true;
+		m.persPlayersOptions = new int[]{2, 4, 6};
+		Assert.EndsWith("label 4", Steps("[>]", "[>]", "[>]", "[<]"));
 	}
 }
