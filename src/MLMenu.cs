@@ -361,14 +361,14 @@ public class MLMenu : MonoBehaviour
 		GUI.Label (new Rect(m.pageMargin, sizeY, m.sizeLabelX, m.sizeLabelY), createPlayersTxt);
 		// RepeatButton fires every frame while held, and Button fires once per click.
 		if(GUI.RepeatButton(new Rect(m.sizeLabelX, sizeY, 25, 20), "<<"))
-			MorePlayers();
+			LessPlayers();
 		if(GUI.Button(new Rect(m.sizeLabelX + 27, sizeY, 20, 20), "<"))
-			MorePlayers();
+			LessPlayers();
 		GUI.Label (new Rect(m.sizeLabelX + 25 + 20 + 10, sizeY, m.sizeLabelX, m.sizeLabelY), formCreatePlayers.ToString());
 		if(GUI.Button(new Rect(m.sizeLabelX + 25 + 20 + 10 + 30, sizeY, 20, 20), ">"))
-			LessPlayers();
+			MorePlayers();
 		if(GUI.RepeatButton(new Rect(m.sizeLabelX + 25 + 20 + 10 + 30 + 22, sizeY, 25, 20), ">>"))
-			LessPlayers();
+			MorePlayers();
 		sizeY += m.inputMargin;
 		
 		if(GUI.Button(new Rect(m.sizeLabelX, sizeY, m.sizeButtonX, m.sizeButtonY), createButton))
@@ -963,7 +963,7 @@ public class MLMenu : MonoBehaviour
 	/*
 	 * functions to increment or decrement players number
 	*/
-	private void MorePlayers()
+	private void LessPlayers()
 	{
 		//minimum players number
 		if(formCreatePlayers > m.minPlayers)
@@ -988,7 +988,7 @@ public class MLMenu : MonoBehaviour
 	/// <summary>
 	/// Increases the count up to m.maxPlayers, using the same three step modes.
 	/// </summary>
-	private void LessPlayers()
+	private void MorePlayers()
 	{
 		//maximum players number
 		if(formCreatePlayers < m.maxPlayers)
