@@ -804,7 +804,7 @@ public class MLMenu : MonoBehaviour
 				// nothing is added.
 				if(m.networkSrc.gameName != null && m.networkSrc.gameName != string.Empty)
 				{
-					bool canAdd = false;
+					bool isExcluded = false;
 					
 					//get public ip of game host
 					string hostIp = m.networkSrc.gameHostPublicIp;
@@ -821,14 +821,14 @@ public class MLMenu : MonoBehaviour
 						{
 							if(m.networkSrc.gamePort == m.playerDataSrc.excultions[i].port)
 							{
-								// canAdd becomes true when host IP and port match an exclusion
+								// isExcluded becomes true when host IP and port match an exclusion
 								// entry, and the game is added only when no entry matched.
-								canAdd = true;
+								isExcluded = true;
 							}
 						}
 					}
 					
-					if(!canAdd)
+					if(!isExcluded)
 					{
 						// The port is the one the probe used, whatever the form holds now.
 						MGame game = new MGame(
