@@ -880,7 +880,7 @@ public class MLMenu : MonoBehaviour
 		{
 			// A non-numeric port throws before any network object is created, so no probe runs,
 			// the search ends and viewErrorMessage is shown.
-			int jsPort = int.Parse(formViewPort);
+			int port = int.Parse(formViewPort);
 			viewErrorMessage = null;
 			
 			m.networkObj = Instantiate(m.networkPrefab, Vector3.zero, Quaternion.identity) as GameObject;
@@ -888,7 +888,7 @@ public class MLMenu : MonoBehaviour
 			// isSearchGame marks this instance as a probe rather than a real join or host.
 			m.networkSrc.isSearchGame = true;
 			m.networkSrc.isGameHost = false;
-			m.networkSrc.gamePort = jsPort;
+			m.networkSrc.gamePort = port;
 			m.networkSrc.gameHostConnectIp = serverIp;
 		}
 		catch (FormatException e)
